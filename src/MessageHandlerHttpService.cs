@@ -73,7 +73,7 @@ namespace Telrania.Http
             {
                 message.Content = new ByteArrayContent(request.Content.Content);
                 message.Content.Headers.ContentType =
-                    new MediaTypeHeaderValue(request.Content.MediaType) { CharSet = request.Content.Charset };
+                    new MediaTypeHeaderValue(request.Content.MediaType) {CharSet = request.Content.Charset};
             }
 
             foreach (var header in request.Headers)
