@@ -4,12 +4,12 @@ namespace Telrania.Http.Decorators
 {
     public sealed class ServerErrorsRetryPolicy : ProgressiveDelayRetryPolicy
     {
-        private const int DefaultMaxAttemptsCount = 3;
+        private const int DefaultMaxRetryAttemptsCount = 3;
         private const int DefaultDelayBaselineMs = 500;
 
         public ServerErrorsRetryPolicy(
-            int maxRetryRetriesCount = DefaultMaxAttemptsCount,
-            int delayBaselineMs = DefaultDelayBaselineMs) : base(maxRetryRetriesCount, delayBaselineMs)
+            int maxRetryAttemptsCount = DefaultMaxRetryAttemptsCount,
+            int delayBaselineMs = DefaultDelayBaselineMs) : base(maxRetryAttemptsCount, delayBaselineMs)
         {
         }
 
