@@ -1,3 +1,4 @@
+using System;
 using Telrania.Http.Response;
 
 namespace Telrania.Http.Decorators
@@ -22,6 +23,6 @@ namespace Telrania.Http.Decorators
         /// <summary>
         /// Exceptions are never retried by this policy.
         /// </summary>
-        public override bool ShouldRetryOnException(System.Exception exception, int attemptIndex) => false;
+        public override bool ShouldRetryOnException(Exception exception, int attemptIndex) => false;
     }
 }

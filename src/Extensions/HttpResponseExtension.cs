@@ -1,4 +1,4 @@
-using System;
+using System.Net.Mime;
 using System.Text;
 using Telrania.Http.Response;
 
@@ -20,9 +20,7 @@ namespace Telrania.Http.Extensions
                 {
                     try
                     {
-                        var ct = new System.Net.Mime.ContentType(contentType);
-
-                        encoding = Encoding.GetEncoding(ct.CharSet);
+                        encoding = Encoding.GetEncoding(new ContentType(contentType).CharSet);
                         break;
                     }
                     catch

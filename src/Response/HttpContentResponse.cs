@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Telrania.Http.Exceptions;
@@ -19,7 +20,7 @@ namespace Telrania.Http.Response
         protected HttpContentResponse(
             int statusCode,
             HttpRequest request,
-            System.Collections.Generic.IDictionary<string, System.Collections.Generic.ICollection<string>> headers) :
+            IDictionary<string, ICollection<string>> headers) :
             base(statusCode, request, headers)
         {
         }
@@ -79,7 +80,7 @@ namespace Telrania.Http.Response
             {
                 // With no content every reader returns default, so the string and byte readers
                 // give null and the stream reader gives null, not an empty value.
-                return HasContent ? await getFunc.Invoke().ConfigureAwaitSafe() : default;
+                return HasContent ? await getFunc().ConfigureAwaitSafe() : default;
             }
             catch (Exception exception)
             {
