@@ -36,7 +36,7 @@ namespace Telrania.Http.Extensions
             NoResponseRetryPolicy retryPolicy = null)
         {
             builder.Decorate(
-                service => new RetryHttpServiceDecorator(service, retryPolicy ?? new NoResponseRetryPolicy(3, 100)),
+                service => new RetryHttpServiceDecorator(service, retryPolicy ?? new NoResponseRetryPolicy()),
                 -90);
 
             return builder;
@@ -47,7 +47,7 @@ namespace Telrania.Http.Extensions
             ServerErrorsRetryPolicy retryPolicy = null)
         {
             builder.Decorate(
-                service => new RetryHttpServiceDecorator(service, retryPolicy ?? new ServerErrorsRetryPolicy(3, 500)),
+                service => new RetryHttpServiceDecorator(service, retryPolicy ?? new ServerErrorsRetryPolicy()),
                 -80);
 
             return builder;
