@@ -20,7 +20,7 @@ namespace Telrania.Http.Metronome.Events
         public DateTime StartTimeUtc { get; }
 
         /// <summary>
-        /// Wall-clock time from start of the call until it returned or threw.
+        /// Stopwatch time from the start of the call until it returned or threw.
         /// </summary>
         public long LatencyMs { get; }
 
